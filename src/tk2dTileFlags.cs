@@ -1,0 +1,15 @@
+/// <summary>
+/// Tile setting / getting flags. Used when setting instance data.
+/// </summary>
+[System.Flags]
+public enum tk2dTileFlags
+{
+	None = 0,
+
+	/// <summary>
+	/// Flags use bits 24 to 26, leaving the low 24 bits free.
+	/// </summary>
+	FlipX = 0x01000000,
+	FlipY = 0x02000000,
+	Rot90 = 0x04000000,
+}
