@@ -8,7 +8,7 @@ namespace Assets.Scripts.Model
     /// </summary>
     public static class CellTypeTools
     {
-        public static bool IsItem(CellType cellType)
+        public static bool IsItem(this CellType cellType)
         {
             // The eight colour types are the only movable items; a new colour must be added here
             // and in GetColor.

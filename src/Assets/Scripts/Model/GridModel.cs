@@ -21,6 +21,7 @@ namespace Assets.Scripts.Model
         public const float CellSize = 3;
         public const int Rows = 8;
         public const int Cols = 8;
+        public const int Size = Rows;
         public long WorldVersion;
         public bool ItemFallLocked;
         public bool ItemSwapLocked;

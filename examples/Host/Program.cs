@@ -1,0 +1,22 @@
+using System;
+
+namespace Host
+{
+    /// <summary>
+    /// The start: builds the scene, runs the game and reads one command a line from standard input.
+    /// </summary>
+    public static class Program
+    {
+        public static void Main()
+        {
+            var session = new Session();
+            Console.Write(session.Start());
+            string line;
+            while (!session.Quit && (line = Console.ReadLine()) != null)
+            {
+                Console.WriteLine("> " + line);
+                Console.Write(session.Execute(line));
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GameModel
+{
+	public enum GameStyle
+	{
+		Basic
+	}
+}
