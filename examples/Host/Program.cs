@@ -15,7 +15,8 @@ namespace Host
             while (!session.Quit && (line = Console.ReadLine()) != null)
             {
                 Console.WriteLine("> " + line);
-                Console.Write(session.Execute(line));
+                var screen = session.Execute(line);
+                Console.Write(screen.EndsWith("\n") || screen.Length == 0 ? screen : screen + "\n");
             }
         }
     }

@@ -148,7 +148,7 @@ namespace Host
             var text = new StringBuilder();
             var visible = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => !Hidden(t)).ToList();
             text.AppendLine("panels: " + string.Join(", ", visible.Select(t => t.name).Where(n => n.StartsWith("Panel "))));
-            text.AppendLine("buttons: " + string.Join(", ", visible.Select(t => t.name).Where(n => n.StartsWith("Button "))));
+            text.AppendLine("buttons: " + string.Join(", ", visible.Where(t => t.name.StartsWith("Button ")).Select(t => t.name + (Pulsing(t) ? " (pulsing)" : ""))));
             text.AppendLine("marks: " + string.Join(", ", visible.Select(t => t.name).Where(n => n.StartsWith("Check ") || n.StartsWith("Win Star "))));
             foreach (var label in visible.SelectMany(t => t.GetComponents<UILabel>()).Where(l => !string.IsNullOrEmpty(l.text)))
                 text.AppendLine("  " + label.name + ": " + label.text.Replace("\n", " / "));
@@ -167,6 +167,12 @@ namespace Host
                 text.AppendLine("log: " + line);
             Debug.Lines.Clear();
             return text.ToString();
+        }
+
+        static bool Pulsing(Transform t)
+        {
+            var tween = t.GetComponent<TweenScale>();
+            return tween != null && tween.enabled && tween.style == UITweener.Style.PingPong;
         }
 
         /// <summary>

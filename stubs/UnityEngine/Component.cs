@@ -28,8 +28,6 @@ namespace UnityEngine
             set { owner.tag = value; }
         }
 
-        public bool CompareTag(string value) { return owner.tag == value; }
-
         /// <summary>Unity's legacy shortcut: GetComponent&lt;Collider2D&gt;().</summary>
         public Collider2D collider2D { get { return owner.GetComponent<Collider2D>(); } }
 
@@ -82,7 +80,7 @@ namespace UnityEngine
             if (routine == null) return null;
             if (owner == null || !owner.IsLive)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                Debug.LogError("StartCoroutine: '" + name + "' is not active in the scene; the coroutine was not started.");
                 return null;
             }
             return Engine.StartCoroutine(this, routine);
@@ -92,8 +90,6 @@ namespace UnityEngine
         {
             if (routine != null && routine.owner == this) Engine.StopCoroutine(routine);
         }
-
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, routine); }
 
         public void StopAllCoroutines() { Engine.StopAllCoroutines(this); }
     }
@@ -111,7 +107,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal readonly System.Collections.Generic.Stack<IEnumerator> stack = new System.Collections.Generic.Stack<IEnumerator>();
         internal bool done;
         internal int resumeFrame;           // earliest frame it may resume in

@@ -312,7 +312,7 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { owner = owner, root = routine };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             coroutines.Add(co);
             Step(co);
@@ -323,12 +323,6 @@ namespace UnityEngine
         {
             co.done = true;
             registryDirty = true;
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in coroutines)
-                if (co.owner == owner && !co.done && co.root == routine) StopCoroutine(co);
         }
 
         internal static void StopAllCoroutines(MonoBehaviour owner)

@@ -35,11 +35,8 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return ownTransform; } }
-        public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-
-        public bool CompareTag(string value) { return tag == value; }
 
         public bool activeSelf { get { return activeSelfFlag; } }
 

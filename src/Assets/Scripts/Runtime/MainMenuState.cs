@@ -94,6 +94,7 @@ namespace Assets.Scripts.Runtime
 			}
 			
 			menuBinding.SpriteCheckSounds.gameObject.SetActive(callback.Player.SoundOn = !callback.Player.SoundOn);
+			Assets.Scripts.Helper.SerializationHelper.SaveGame();
 		}
 		
 		private void OnRateClick(GameObject a)
@@ -112,6 +113,7 @@ namespace Assets.Scripts.Runtime
 			}
 			
 			menuBinding.SpriteCheckHints.gameObject.SetActive(callback.Player.HintsOn = !callback.Player.HintsOn);
+			Assets.Scripts.Helper.SerializationHelper.SaveGame();
 		}
 		
 		private void OnFacebookShareClick(GameObject go)
