@@ -393,7 +393,7 @@ namespace Host
                 Level(2, "Against the Clock", 0, 60, CellType.Yellow, 20, CellType.None, 0),
                 Level(3, "Ice Field", 25, 0, CellType.None, 0, CellType.None, 0, blocks: new byte[] { 0, 0, 0, 0x3C, 0x3C, 0, 0, 0 }),
                 Level(4, "Locked Gems", 25, 0, CellType.Purple, 10, CellType.None, 0, locks: new byte[] { 0, 0, 0x81, 0, 0, 0x81, 0, 0 }),
-                Level(5, "Skull Cave", 30, 0, CellType.Orange, 10, CellType.None, 0, blocks: new byte[] { 0, 0, 0, 0, 0, 0, 0x18, 0x18 }, skulls: new byte[] { 0, 0x24, 0, 0, 0, 0, 0, 0 })
+                Level(5, "Skull Cave", 30, 0, CellType.Orange, 10, CellType.None, 0, blocks: new byte[] { 0, 0, 0, 0, 0, 0, 0x18, 0x18 }, locks: new byte[] { 0x80, 0, 0, 0, 0, 0, 0, 0 }, skulls: new byte[] { 0, 0x24, 0, 0, 0, 0, 0, 0 })
             };
         }
     }

@@ -106,7 +106,7 @@ namespace Game.Tests
         /// Lays the given rows (one letter a gem: R O Y G B P C W) on the board, keeping blocks and
         /// locks, and waits until it is still.
         /// </summary>
-        public void Lay(params string[] rows)
+        public void Lay(string[] rows, params (int x, int y, EffectType effect)[] specials)
         {
             Settle();
             var context = Context;
@@ -124,6 +124,8 @@ namespace Game.Tests
             for (int y = 0; y < rows.Length; y++)
                 for (int x = 0; x < rows[y].Length; x++)
                     grid.CreateItem(context.ItemTypes.First(t => t.ToString()[0] == rows[y][x]), x, y, 0f, true);
+            foreach (var special in specials)
+                Special(special.x, special.y, special.effect);
             Settle();
         }
 
@@ -141,6 +143,40 @@ namespace Game.Tests
             Cells[y][x].ItemController.Effect = effect;
         }
 
+        /// <summary>
+        /// Flags the gem at (x, y) for destruction, as a match or an effect does.
+        /// </summary>
+        public static void Mark(int x, int y)
+        {
+            Cells[y][x].Flags |= CellFlags.Destroy;
+            Context.GridModel.WorldVersion++;
+        }
+
+        /// <summary>
+        /// Rows with no line of three in seven colours (no red) and one spare move of red gems in
+        /// the bottom right corner, so the board is not rebuilt, with the given gems put over them.
+        /// </summary>
+        public static string[] Filler(params (int x, int y, char gem)[] gems)
+        {
+            return Filler(true, gems);
+        }
+
+        public static string[] Filler(bool spareMove, params (int x, int y, char gem)[] gems)
+        {
+            if (spareMove)
+                gems = new[] { (6, 7, 'R'), (7, 7, 'R'), (5, 6, 'R') }.Concat(gems).ToArray();
+            var rows = new char[GridModel.Rows][];
+            for (int y = 0; y < GridModel.Rows; y++)
+            {
+                rows[y] = new char[GridModel.Cols];
+                for (int x = 0; x < GridModel.Cols; x++)
+                    rows[y][x] = "OYGBPCW"[(x + 3 * y) % 7];
+            }
+            foreach (var gem in gems)
+                rows[gem.y][gem.x] = gem.gem;
+            return rows.Select(row => new string(row)).ToArray();
+        }
+
         public static CellDescriptor Cell(int x, int y)
         {
             return Cells[y][x];
@@ -154,6 +190,42 @@ namespace Game.Tests
             for (int i = 0; i < 600 && !(Context.GridModel.IsReady && Context.GridModel.AllItemsReady); i++)
                 Session.Run(Host.Session.FrameTime);
             Session.Run(0.5f);
+        }
+
+        /// <summary>
+        /// A swap of two free gems, to the right or down, that makes a line of three (or, with
+        /// matching false, one that makes none), as "drag X Y right|down".
+        /// </summary>
+        public static string FindSwap(bool matching = true)
+        {
+            var grid = Context.GridModel;
+            for (int y = 0; y < GridModel.Rows; y++)
+                for (int x = 0; x < GridModel.Cols; x++)
+                    foreach (var (dx, dy, name) in new[] { (1, 0, "right"), (0, 1, "down") })
+                    {
+                        if (x + dx >= GridModel.Cols || y + dy >= GridModel.Rows || grid.IsMoveLocked(x, y) || grid.IsMoveLocked(x + dx, y + dy))
+                            continue;
+                        var types = new CellType[GridModel.Rows, GridModel.Cols];
+                        for (int i = 0; i < GridModel.Rows; i++)
+                            for (int j = 0; j < GridModel.Cols; j++)
+                                types[i, j] = Cell(j, i).EffectType == EffectType.Hyper ? CellType.None : Cell(j, i).CellType;
+                        (types[y, x], types[y + dy, x + dx]) = (types[y + dy, x + dx], types[y, x]);
+                        if ((InLine(types, x, y) || InLine(types, x + dx, y + dy)) == matching)
+                            return "drag " + x + " " + y + " " + name;
+                    }
+            return null;
+        }
+
+        static bool InLine(CellType[,] types, int x, int y)
+        {
+            int Run(int dx, int dy)
+            {
+                int count = 0;
+                for (int i = x + dx, j = y + dy; i >= 0 && j >= 0 && i < GridModel.Cols && j < GridModel.Rows && types[j, i] == types[y, x]; i += dx, j += dy)
+                    count++;
+                return count;
+            }
+            return types[y, x] != CellType.None && (Run(1, 0) + Run(-1, 0) >= 2 || Run(0, 1) + Run(0, -1) >= 2);
         }
 
         public static ItemController Gem(int x, int y)
