@@ -79,13 +79,25 @@ namespace Host
                         return "usage: wait SECONDS";
                     Run(seconds);
                     return Show();
+                case "pan":
+                    float dx, dy;
+                    if (words.Length < 3 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dx) || !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+                        return "usage: pan DX DY (screen pixels)";
+                    Touches.Pan(this, dx, dy);
+                    break;
+                case "pinch":
+                    float distance;
+                    if (words.Length < 2 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out distance))
+                        return "usage: pinch DISTANCE (screen pixels, negative closes)";
+                    Touches.Pinch(this, distance);
+                    break;
                 case "show":
                     return Show();
                 case "quit":
                     Quit = true;
                     return string.Empty;
                 default:
-                    return "commands: click NAME, tap X Y, drag X Y left|right|up|down, back, wait SECONDS, show, quit";
+                    return "commands: click NAME, tap X Y, drag X Y left|right|up|down, back, pan DX DY, pinch DISTANCE, wait SECONDS, show, quit";
             }
             Run(SettleTime);
             return Show();
@@ -150,6 +162,7 @@ namespace Host
             text.AppendLine("panels: " + string.Join(", ", visible.Select(t => t.name).Where(n => n.StartsWith("Panel "))));
             text.AppendLine("buttons: " + string.Join(", ", visible.Where(t => t.name.StartsWith("Button ")).Select(t => t.name + (Pulsing(t) ? " (pulsing)" : ""))));
             text.AppendLine("marks: " + string.Join(", ", visible.Select(t => t.name).Where(n => n.StartsWith("Check ") || n.StartsWith("Win Star "))));
+            text.AppendLine(string.Format(CultureInfo.InvariantCulture, "camera: {0:0.##} {1:0.##} zoom {2:0.##}", Scene.GameCamera.transform.position.x, Scene.GameCamera.transform.position.y, Scene.GameCamera.GetComponent<tk2dCamera>().ZoomFactor));
             foreach (var label in visible.SelectMany(t => t.GetComponents<UILabel>()).Where(l => !string.IsNullOrEmpty(l.text)))
                 text.AppendLine("  " + label.name + ": " + label.text.Replace("\n", " / "));
             foreach (var mesh in UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>().Where(m => !string.IsNullOrEmpty(m.text)))
@@ -231,7 +244,7 @@ namespace Host
             if (!marker.activeSelf)
                 return "none";
             var cell = GridModel.GetInversePosition(marker.transform.localPosition);
-            return cell.x + " " + cell.y;
+            return (int)cell.x + " " + (int)cell.y;
         }
     }
 }

@@ -191,5 +191,234 @@ namespace Game.Tests
             game.Settle();
             Assert.Equal(5, Context.GridModel.CountBlockStats());
         }
+            [Fact]
+        public void HintShowsAfterTenStillSecondsAndSelectingItClearsIt()
+        {
+            var game = StartPlayer();
+            game.OpenLevel(1);
+            var screen = game.Do("wait 12");
+            var hint = screen.Substring(screen.IndexOf("hint: ", StringComparison.Ordinal) + 6).Split('\n')[0];
+            Assert.NotEqual("none", hint);
+            Assert.True(Cell(int.Parse(hint.Split(' ')[0]), int.Parse(hint.Split(' ')[1])).CanMove);
+
+            Assert.Contains("selection: " + hint + "  hint: none", game.Do("tap " + hint));
+        }
+
+        [Fact]
+        public void NoMovesLeftRebuildsTheBoardWithItsSpecials()
+        {
+            var game = StartPlayer();
+            game.OpenLevel(1);
+            game.Lay(Filler(false), (2, 2, EffectType.Vertical));
+            Assert.Contains("message: Nothing to match! Shuffling...", game.Do("show"));
+            game.Settle();
+            Assert.Equal(1, Enumerable.Range(0, 64).Count(i => Cell(i % 8, i / 8).EffectType == EffectType.Vertical));
+            Assert.True(Context.MovementDetector.CountMoves(false) >= 9);
+        }
+
+        [Fact]
+        public void BoostersAddMovesShuffleAndRemoveEachSpendingOne()
+        {
+            var game = StartPlayer();
+            Assert.DoesNotContain("Button Booster", game.OpenLevel(1));
+            game.Do("back");
+            game.Do("click Button Quit");
+            var screen = game.OpenLevel(6);
+            game.Settle();
+            Assert.Contains("Button Booster Moves, Button Booster Shuffle, Button Booster Remove", game.Do("show"));
+            Assert.Contains("Label Booster Moves: +5 Moves / x3", screen);
+
+            Assert.Contains("Label Booster Moves: +5 Moves / x2", game.Do("click Button Booster Moves"));
+            Assert.Equal(42, game.Player.CurrentGame.SwapLimit);
+
+            game.Settle();
+            var before = Enumerable.Range(0, 64).Select(i => Cell(i % 8, i / 8).CellType).ToArray();
+            game.Do("click Button Booster Shuffle");
+            var after = Enumerable.Range(0, 64).Select(i => Cell(i % 8, i / 8).CellType).ToArray();
+            Assert.NotEqual(before, after);
+            Assert.Equal(before.OrderBy(t => t), after.OrderBy(t => t));
+            Assert.Equal(2, game.Player.Boosters[BoosterType.Shuffle]);
+
+            game.Settle();
+            var consumed = game.Player.CurrentGame.ItemsConsumed;
+            game.Do("click Button Booster Remove");
+            game.Do("tap 7 3");
+            Assert.True(game.Player.CurrentGame.ItemsConsumed > consumed);
+            Assert.Equal(2, game.Player.Boosters[BoosterType.Remove]);
+
+            game.Player.Boosters[BoosterType.Move] = 0;
+            game.Do("click Button Booster Moves");
+            Assert.Equal(42, game.Player.CurrentGame.SwapLimit);
+        }
+
+        [Fact]
+        public void TimedLevelCountsDownTicksAndLosesWhenTimeRunsOut()
+        {
+            var game = StartPlayer();
+            game.OpenLevel(3);
+            game.Do("click Button Tutorial Ok");
+            var screen = game.Do("wait 7");
+            Assert.Matches("Label Time: Time: 00:0[789] / 01:00", screen);
+            Assert.Matches("sounds: .*T(ick|ack)", screen);
+            Assert.InRange(TestGame.Find("Time Bar Fill").GetComponent<UISprite>().fillAmount, 0.1f, 0.2f);
+
+            game.Player.CurrentGame.TimeLimit = 0.2f;
+            Assert.Contains("message: Time is up!", game.Do("wait 0.5"));
+            Assert.True(Context.GridModel.ItemSwapLocked);
+            Assert.Contains("Label Lose Reason: You ran out of time.", game.Do("wait 3"));
+        }
+
+        [Fact]
+        public void RunningOutOfMovesLosesWithItsMessage()
+        {
+            var game = StartPlayer();
+            game.OpenLevel(1);
+            game.Settle();
+            game.Player.CurrentGame.SwapLimit = 1;
+            game.Do(FindSwap());
+            game.Settle();
+            Assert.Contains("message: No moves left!", game.Do("show"));
+            Assert.Contains("Label Lose Reason: You have used all your moves.", game.Do("wait 3"));
+        }
+
+        static string WinLevelOne(TestGame game, int movesLeft)
+        {
+            game.OpenLevel(1);
+            game.Settle();
+            game.Player.CurrentGame.SwapLimit = movesLeft;
+            game.Player.CurrentGame.CollectedItems[CellType.Red] = 15;
+            Assert.Contains("message: Level complete!", game.Do("wait 0.5"));
+            return game.Do("wait 6");
+        }
+
+        [Fact]
+        public void WinningShowsStarsUnlocksTheNextLevelAndPaysCoins()
+        {
+            var game = TestGame.Start();
+            var screen = WinLevelOne(game, 25);
+
+            Assert.Contains("panels: Panel Win", screen);
+            Assert.Contains("Label Win Reason: Level 1 \"First Steps\" complete!", screen);
+            Assert.Contains("marks: Win Star 1, Win Star 2, Win Star 3", screen);
+            Assert.Equal(1, game.Player.LevelUnlocked);
+            Assert.True(game.Player.Coins > 0);
+            Assert.Empty(game.SavedPlayer().SavedGames);
+            Assert.Contains("levels open: 1*** 2\n", game.Do("click Button Win Back"));
+        }
+
+        [Fact]
+        public void StarsFollowTheShareOfMovesLeftAndTheBestIsKept()
+        {
+            var game = TestGame.Start(player => player.CompletedTutorials[TutorialType.Special] = true);
+            Assert.Contains("marks: Win Star 1, Win Star 2\n", WinLevelOne(game, 5));
+            game.Do("click Button Win Back");
+            game.Do("click Button Map Back");
+            Assert.Contains("marks: Win Star 1\n", WinLevelOne(game, 3));
+            Assert.Equal(2, game.Player.LevelStars["0"]);
+        }
+
+        [Fact]
+        public void LosingPaysTwoThirdsOfTheCoinsAndRetryOrBackFollow()
+        {
+            var game = StartPlayer();
+            game.OpenLevel(1);
+            game.Settle();
+            game.Player.CurrentGame.Coins = 10;
+            game.Player.CurrentGame.SwapLimit = 0;
+            Assert.Contains("panels: Panel Lose", game.Do("wait 3"));
+            Assert.Equal(6, game.Player.Coins);
+
+            Assert.Contains("panels: Panel Game", game.Do("click Button Retry"));
+            Assert.Equal(25, game.Player.CurrentGame.SwapLimit);
+            game.Player.CurrentGame.SwapLimit = 0;
+            game.Do("wait 5");
+            Assert.Contains("panels: Panel Map", game.Do("click Button Lose Back"));
+            Assert.Empty(game.Player.SavedGames);
+        }
+
+        [Fact]
+        public void PauseStopsTimeAndHidesTheBoardResumeGoesOnQuitSaves()
+        {
+            var game = StartPlayer();
+            game.OpenLevel(3);
+            game.Do("click Button Tutorial Ok");
+            var screen = game.Do("back");
+            Assert.Contains("panels: Panel Pause", screen);
+            Assert.DoesNotContain("board", screen);
+            var time = game.Player.CurrentGame.TimeLimit;
+            game.Do("wait 3");
+            Assert.Equal(time, game.Player.CurrentGame.TimeLimit);
+
+            Assert.Contains("board", game.Do("click Button Resume"));
+            Assert.True(game.Player.CurrentGame.TimeLimit < time);
+            game.Do("click Button Pause");
+            Assert.Contains("panels: Panel Main Menu", game.Do("click Button Quit"));
+            Assert.Contains("Panel Restore Game", game.OpenLevel(3));
+        }
+
+        [Fact]
+        public void AutosaveKeepsBoardMovesTimeAndGoalsForContinue()
+        {
+            var game = StartPlayer();
+            game.OpenLevel(3);
+            game.Do("click Button Tutorial Ok");
+            game.Do("wait 16");
+            var saved = game.SavedPlayer().SavedGames["2"];
+            Assert.InRange(saved.TimeLimit, 40f, 50f);
+
+            game.Restart();
+            game.OpenLevel(3);
+            game.Do("click Button Continue");
+            game.Settle();
+            var current = game.Player.CurrentGame;
+            Assert.Equal(saved.SwapLimit, current.SwapLimit);
+            Assert.Equal(saved.CollectedItems[CellType.Yellow], current.CollectedItems[CellType.Yellow]);
+            Assert.InRange(current.TimeLimit, saved.TimeLimit - 4, saved.TimeLimit);
+            for (int i = 0; i < 64; i++)
+                Assert.Equal(saved.Cells[i].CellType, Cell(i % 8, i / 8).CellType);
+        }
+
+        [Fact]
+        public void TutorialsShowOnceGrantBoostersAndOpenOnTheFirstSpecial()
+        {
+            var game = TestGame.Start(player => player.LevelUnlocked = 1);
+            var screen = game.OpenLevel(2);
+            Assert.Contains("panels: Panel Game, Panel Tutorial", screen);
+            Assert.Contains("Label Tutorial HorizontalLine:", screen);
+            Assert.Equal(5, game.Player.Boosters[BoosterType.HorizontalLine]);
+            game.Do("click Button Tutorial Ok");
+            Assert.True(game.SavedPlayer().CompletedTutorials[TutorialType.HorizontalLine]);
+            game.Do("back");
+            game.Do("click Button Quit");
+            game.OpenLevel(2);
+            Assert.DoesNotContain("Panel Tutorial", game.Do("click Button Restart"));
+
+            game.Lay(Filler((0, 3, 'R'), (1, 3, 'R'), (3, 3, 'R'), (2, 2, 'R')));
+            screen = game.Do("drag 2 2 down");
+            Assert.Contains("Label Tutorial Special:", screen);
+            game.Do("click Button Tutorial Ok");
+            Assert.True(game.Player.CompletedTutorials[TutorialType.Special]);
+        }
+
+        [Fact]
+        public void SoundsPlayOncePerGroupCooldownAndFollowTheSwitches()
+        {
+            var game = TestGame.Start();
+            Assert.Contains("sounds: play Music", game.Screen);
+            var music = MainModel.Instance.Sounds.GetComponents<AudioSource>().Single(source => source.loop);
+
+            Sounds.PlaySound("Move Forward");
+            Sounds.PlaySound("Move Forward");
+            game.Session.Run(0.2f);
+            Sounds.PlaySound("Move Forward");
+            Assert.Equal(2, AudioSource.Played.Count(id => id == "Move Forward"));
+
+            game.Do("click Button Music");
+            Assert.False(music.isPlaying);
+            game.Do("click Button Sounds");
+            game.OpenLevel(1);
+            game.Settle();
+            Assert.DoesNotContain("Move Forward", game.Do(FindSwap()));
+        }
     }
 }

@@ -51,12 +51,16 @@ namespace Assets.Scripts.Helper
 
         public void OnSecondTouchDown(Vector2 pos, IInputStateCallback callback)
         {
-            callback.SetState(new ZoomTouchState(position, pos, camera));
+            // A finger left over from a pinch that has not moved yet has no known place here; it
+            // is read from Input, so the pinch does not start from a wrong distance.
+            var first = hasPosition ? position : Input.GetTouch(0).position;
+            callback.SetState(new ZoomTouchState(first, pos, camera));
         }
 
         public void OnSecondTouchMove(Vector2 pos, IInputStateCallback callback)
         {
-            OnSecondTouchDown(pos, callback);
+            // Only a finger left over from a pinch whose first finger was lifted in the same frame
+            // moves here; it pans as the first finger from the next frame on, so no pinch restarts.
         }
 
         public void OnSecondTouchUp(Vector2 pos, IInputStateCallback callback)

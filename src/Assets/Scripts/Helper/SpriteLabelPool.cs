@@ -119,6 +119,7 @@ namespace Assets.Scripts.Helper
         /// </summary>
         public void HideAll()
         {
+            StopAllCoroutines();
             foreach (var descriptor in all)
             {
                 if(descriptor.InPool) continue;
