@@ -47,6 +47,7 @@ namespace Host
             model.LockEffectPool = EffectPool("Lock Effect", main, 16);
 
             Node("Local Coroutine Runner", null).AddComponent<LocalCoroutineRunner>();
+            Node("UI Manager", null).AddComponent<UITimeKeeper>();
 
             var uiCamera = Node("UI Camera", null);
             uiCamera.AddComponent<Camera>().orthographic = true;
@@ -395,6 +396,23 @@ namespace Host
                 Level(4, "Locked Gems", 25, 0, CellType.Purple, 10, CellType.None, 0, locks: new byte[] { 0, 0, 0x81, 0, 0, 0x81, 0, 0 }),
                 Level(5, "Skull Cave", 30, 0, CellType.Orange, 10, CellType.None, 0, blocks: new byte[] { 0, 0, 0, 0, 0, 0, 0x18, 0x18 }, locks: new byte[] { 0x80, 0, 0, 0, 0, 0, 0, 0 }, skulls: new byte[] { 0, 0x24, 0, 0, 0, 0, 0, 0 })
             };
+        }
+    }
+
+    /// <summary>
+    /// Keeps tk2d's UI time as tk2d's UI manager does: started when the scene loads, moved on each
+    /// frame.
+    /// </summary>
+    public class UITimeKeeper : MonoBehaviour
+    {
+        void Awake()
+        {
+            tk2dUITime.Init();
+        }
+
+        void Update()
+        {
+            tk2dUITime.Update();
         }
     }
 }

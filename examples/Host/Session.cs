@@ -23,7 +23,6 @@ namespace Host
 
         public string Start()
         {
-            tk2dUITime.Init();
             Scene.Build();
             Run(2f);
             return Show();
@@ -33,7 +32,6 @@ namespace Host
         {
             for (float t = 0; t < seconds - FrameTime / 2; t += FrameTime)
             {
-                tk2dUITime.Update();
                 Engine.RunFrame(FrameTime);
                 if (Application.IsQuitRequested)
                 {

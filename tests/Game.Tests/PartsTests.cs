@@ -79,7 +79,7 @@ namespace Game.Tests
             Frame(game, Finger(310, 400, TouchPhase.Moved));
             Frame(game, Finger(290, 400, TouchPhase.Moved));
             Frame(game);
-            Assert.Equal("camera: 0.67 0 zoom 1.5", Camera(game, "show"));
+            Assert.Equal("camera: 1.33 0 zoom 1.5", Camera(game, "show"));
 
             game.Do("pinch -1000");
             Frame(game, Finger(200, 400, TouchPhase.Began), Finger(300, 400, TouchPhase.Began));
@@ -117,7 +117,6 @@ namespace Game.Tests
             Assert.Equal(Host.Session.FrameTime, tk2dUITime.deltaTime, 4);
             Time.timeScale = 0.0001f;
             Engine.RunFrame(1f);
-            tk2dUITime.Update();
             Time.timeScale = 1f;
             Assert.Equal(1f / 15, tk2dUITime.deltaTime, 4);
         }

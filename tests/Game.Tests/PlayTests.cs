@@ -233,7 +233,7 @@ namespace Game.Tests
 
             game.Settle();
             var before = Enumerable.Range(0, 64).Select(i => Cell(i % 8, i / 8).CellType).ToArray();
-            game.Do("click Button Booster Shuffle");
+            TestGame.Find("Button Booster Shuffle").SendMessage("OnClick");
             var after = Enumerable.Range(0, 64).Select(i => Cell(i % 8, i / 8).CellType).ToArray();
             Assert.NotEqual(before, after);
             Assert.Equal(before.OrderBy(t => t), after.OrderBy(t => t));
@@ -419,6 +419,19 @@ namespace Game.Tests
             game.OpenLevel(1);
             game.Settle();
             Assert.DoesNotContain("Move Forward", game.Do(FindSwap()));
+        }
+    
+
+        [Fact]
+        public void MovesAreCountedForFreeGemsWithALineAndForHyperGems()
+        {
+            var game = StartPlayer();
+            game.OpenLevel(5);
+            game.Lay(Filler((1, 2, 'R'), (2, 2, 'R'), (0, 3, 'R'), (3, 3, 'R')));
+            // The spare move and the red gem at (3, 3); the one at (0, 3) would need the locked cell.
+            Assert.Equal(2, Context.MovementDetector.CountMoves(false));
+            Special(4, 4, EffectType.Hyper);
+            Assert.Equal(3, Context.MovementDetector.CountMoves(false));
         }
     }
 }

@@ -70,10 +70,11 @@ namespace Assets.Scripts.Helper
         }
 
         /// <summary>
-        /// Returns every active label at once.
+        /// Returns every active label at once and stops their timers, so none is pushed twice.
         /// </summary>
         public void HideAll()
         {
+            StopAllCoroutines();
             foreach (var descriptor in all)
             {
                 if (descriptor.InPool) continue;

@@ -60,7 +60,9 @@ namespace Assets.Scripts.Helper
         public void OnSecondTouchMove(Vector2 pos, IInputStateCallback callback)
         {
             // Only a finger left over from a pinch whose first finger was lifted in the same frame
-            // moves here; it pans as the first finger from the next frame on, so no pinch restarts.
+            // moves here; it becomes the first finger and pans from the next frame on.
+            position = pos;
+            hasPosition = true;
         }
 
         public void OnSecondTouchUp(Vector2 pos, IInputStateCallback callback)

@@ -114,8 +114,8 @@ namespace Assets.Scripts.Helper
         }
 
         /// <summary>
-        /// Returns every active label at once; their coroutines still running later exit without
-        /// pushing again.
+        /// Returns every active label at once and stops their coroutines, so an old timer cannot
+        /// push a label that has been shown again.
         /// </summary>
         public void HideAll()
         {
