@@ -33,10 +33,10 @@ namespace Host
             model.ItemSetup = BuildItemSetup(main);
 
             model.LabelPool = Node("Label Pool", main).AddComponent<LabelPool>();
-            model.LabelPool.LabelObject = LabelPrefab("Message Label", false);
+            model.LabelPool.SpriteLabelObject = LabelPrefab("Message Label");
             model.LabelPool.InstanceCount = 8;
             model.SpriteLabelPool = Node("Sprite Label Pool", main).AddComponent<SpriteLabelPool>();
-            model.SpriteLabelPool.SpriteLabelObject = LabelPrefab("Sprite Label", true);
+            model.SpriteLabelPool.SpriteLabelObject = LabelPrefab("Sprite Label");
             model.SpriteLabelPool.InstanceCount = 8;
             model.DestroyEffectPool = EffectPool("Destroy Effect", main, 64);
             model.FireEffectPool = EffectPool("Fire Effect", main, 8);
@@ -196,20 +196,13 @@ namespace Host
             return setup;
         }
 
-        static GameObject LabelPrefab(string name, bool withSprite)
+        static GameObject LabelPrefab(string name)
         {
             var label = PrefabNode(name);
             label.AddComponent<TweenScale>().enabled = false;
             label.AddComponent<TweenPosition>().enabled = false;
-            if (withSprite)
-            {
-                Add<tk2dTextMesh>("Text", label);
-                Sprite("Icon", label, "Star Middle Left");
-            }
-            else
-            {
-                label.AddComponent<tk2dTextMesh>();
-            }
+            Add<tk2dTextMesh>("Text", label);
+            Sprite("Icon", label, "");
             return Prefab(label);
         }
 
