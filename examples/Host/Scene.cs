@@ -249,6 +249,7 @@ namespace Host
             var mapCamera = Node("Map Camera", null);
             mapCamera.AddComponent<Camera>().orthographic = true;
             binding.MapScrollViewCamera = mapCamera.AddComponent<UIDraggableCamera>();
+            binding.MapScrollViewCamera.rootForBounds = binding.LevelButtonRoot;
 
             binding.PanelRestoreGame = Node("Panel Restore Game", root);
             binding.ButtonRestoreGameContinue = Node("Button Continue", binding.PanelRestoreGame);

@@ -24,9 +24,6 @@ public class AndroidJavaObject
 		this.className = className;
 	}
 
-	/// <summary>Java class of this object.</summary>
-	public string ClassName { get { return className; } }
-
 	internal AndroidJavaObject Method(string name, Func<object[], object> body)
 	{
 		methods[name] = body;
@@ -168,8 +165,7 @@ static class AndroidBridge
 	{
 		string language = LanguageFromLang(Environment.GetEnvironmentVariable("LANG"));
 		return new AndroidJavaObject("java.util.Locale")
-			.Method("getLanguage", args => language)
-			.Method("toString", args => language);
+			.Method("getLanguage", args => language);
 	}
 
 	/// <summary>"ru_RU.UTF-8" gives "ru"; unset, "C" or "POSIX" give "en".</summary>

@@ -9,8 +9,8 @@ public delegate void FacebookDelegate(FBResult result);
 /// <summary>Answer handed to a FacebookDelegate: response text or an error.</summary>
 public class FBResult : IDisposable
 {
-	readonly string text;
-	readonly string error;
+	string text;
+	string error;
 
 	public FBResult(string text, string error)
 	{
@@ -20,11 +20,11 @@ public class FBResult : IDisposable
 
 	public string Text { get { return text; } }
 	public string Error { get { return error; } }
-	public bool IsDisposed { get; private set; }
-
+	/// <summary>Lets go of the answer: Text and Error are null afterwards.</summary>
 	public void Dispose()
 	{
-		IsDisposed = true;
+		text = null;
+		error = null;
 	}
 }
 
@@ -33,8 +33,6 @@ public static class FB
 	static readonly object sync = new object();
 	static bool initialized;
 	static int installsPublished;
-
-	public static bool IsInitialized { get { lock (sync) return initialized; } }
 
 	/// <summary>Always false: sign-in is not available on this host.</summary>
 	public static bool IsLoggedIn { get { return false; } }
@@ -65,7 +63,9 @@ public static class FB
 	/// <summary>Sign-in is refused; the player stays logged out.</summary>
 	public static void Login(string scope, FacebookDelegate callback)
 	{
-		string error = IsInitialized
+		bool ready;
+		lock (sync) ready = initialized;
+		string error = ready
 			? "Facebook sign-in is not available here (scope: " + scope + ")"
 			: "FB.Init has not been called";
 		Answer(callback, new FBResult(null, error));

@@ -12,9 +12,6 @@ public static class Localization
 	static Dictionary<string, string> table;
 	static string current = "English";
 
-	/// <summary>Folder the language files are read from.</summary>
-	public static string Folder { get { return Path.Combine(AppContext.BaseDirectory, "Localization"); } }
-
 	/// <summary>Current language; setting it loads that language's file.</summary>
 	public static string language
 	{
@@ -52,7 +49,7 @@ public static class Localization
 	static Dictionary<string, string> Load(string lang)
 	{
 		var result = new Dictionary<string, string>(StringComparer.Ordinal);
-		string path = Path.Combine(Folder, lang + ".txt");
+		string path = Path.Combine(AppContext.BaseDirectory, "Localization", lang + ".txt");
 		if (!File.Exists(path))
 		{
 			Debug.LogWarning("Localization: no file for language '" + lang + "' at " + path);

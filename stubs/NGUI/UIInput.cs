@@ -34,18 +34,10 @@ public class UIEventListener : MonoBehaviour
 /// before sending OnPress/OnDrag/OnClick messages.</summary>
 public class UICamera : MonoBehaviour
 {
-	/// <summary>One pointer: where it is on the screen and how far it moved since the last event.</summary>
+	/// <summary>One pointer: where it is on the screen.</summary>
 	public class MouseOrTouch
 	{
 		public Vector2 pos;
-		public Vector2 delta;
-
-		/// <summary>Moves the pointer to a new screen point, keeping the step in delta.</summary>
-		public void MoveTo(Vector2 newPos)
-		{
-			delta = newPos - pos;
-			pos = newPos;
-		}
 	}
 
 	/// <summary>Camera that sees the touched object.</summary>

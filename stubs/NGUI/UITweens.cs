@@ -1,21 +1,17 @@
 // Stand-in for NGUI (UI plug-in): tweens (UITweener, TweenPosition, TweenScale, TweenColor) and
-// SpringPosition. Like NGUI they run on real time by default, so they keep moving at Time.timeScale 0.
+// SpringPosition. They run on real time (NGUI's default), so they keep moving at Time.timeScale 0.
 using UnityEngine;
 
 /// <summary>Drives a factor 0..1 over `duration` seconds each Update and hands it to the subclass.</summary>
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once, Loop, PingPong }
+	public enum Style { Once, PingPong }
 
 	public Style style = Style.Once;
 	public float duration = 1f;
-	public bool ignoreTimeScale = true;
 
 	float mFactor;
 	float mDirection = 1f;
-
-	/// <summary>Where the tween is, 0 = from, 1 = to.</summary>
-	public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); } }
 
 	/// <summary>Starts again from the beginning, going forward.</summary>
 	protected void Restart()
@@ -24,26 +20,15 @@ public abstract class UITweener : MonoBehaviour
 		mDirection = 1f;
 	}
 
-	/// <summary>Applies the factor to the target at once.</summary>
-	public void Sample(float factor)
-	{
-		OnUpdate(Mathf.Clamp01(factor));
-	}
-
 	protected abstract void OnUpdate(float factor);
 
 	protected void Update()
 	{
-		float dt = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		float step = duration > 0f ? dt / duration : 1f;
+		float step = duration > 0f ? Time.unscaledDeltaTime / duration : 1f;
 		mFactor += step * mDirection;
 		bool finished = false;
 
-		if (style == Style.Loop)
-		{
-			if (mFactor > 1f) mFactor -= Mathf.Floor(mFactor);
-		}
-		else if (style == Style.PingPong)
+		if (style == Style.PingPong)
 		{
 			// Bounces at either end; the overshoot is reflected back.
 			if (mFactor > 1f)
@@ -92,7 +77,7 @@ public abstract class UITweener : MonoBehaviour
 		if (duration <= 0f)
 		{
 			mFactor = 1f;
-			Sample(1f);
+			OnUpdate(1f);
 			enabled = false;
 		}
 	}

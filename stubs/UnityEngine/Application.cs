@@ -1,16 +1,12 @@
-// Stand-in for UnityEngine (Unity engine): Application. One scene only: LoadLevel records the
-// name; OpenURL and Quit are recorded for the host (OpenedUrls, IsQuitRequested).
+// Stand-in for UnityEngine (Unity engine): Application. One scene only: LoadLevel logs the name;
+// OpenURL is logged and Quit recorded for the host (IsQuitRequested).
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
 {
     public static class Application
     {
-        /// <summary>Every URL the game asked to open, in order.</summary>
-        public static readonly List<string> OpenedUrls = new List<string>();
-
         /// <summary>Set once the game called Quit().</summary>
         public static bool IsQuitRequested;
 
@@ -28,7 +24,6 @@ namespace UnityEngine
 
         public static void OpenURL(string url)
         {
-            OpenedUrls.Add(url);
             Debug.Log("Application.OpenURL: " + url);
         }
 
@@ -38,23 +33,19 @@ namespace UnityEngine
             Debug.Log("Application.Quit");
         }
 
-        /// <summary>One-scene stand-in: the level name is recorded, the scene stays as it is.</summary>
+        /// <summary>One-scene stand-in: the level name is logged, the scene stays as it is.</summary>
         public static void LoadLevel(string name)
         {
-            loadedLevelName = name;
             Debug.Log("Application.LoadLevel: " + name);
         }
 
         public static bool isLoadingLevel { get { return false; } }
-        public static string loadedLevelName { get; private set; } = "";
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
 
         internal static void Reset()
         {
-            OpenedUrls.Clear();
             IsQuitRequested = false;
-            loadedLevelName = "";
             targetFrameRate = -1;
             runInBackground = false;
         }

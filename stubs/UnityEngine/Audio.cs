@@ -6,12 +6,8 @@ namespace UnityEngine
 {
     public sealed class AudioClip : Object
     {
-        public AudioClip() { }
-
         /// <summary>Host: a clip known by its name only.</summary>
         public AudioClip(string name) { this.name = name; }
-
-        public float length { get; set; }
     }
 
     public sealed class AudioSource : Behaviour
@@ -30,23 +26,12 @@ namespace UnityEngine
         public int priority { get { return audioPriority; } set { audioPriority = Mathf.Clamp(value, 0, 256); } }
         public bool loop { get { return audioLoop; } set { audioLoop = value; } }
 
-        /// <summary>A looping clip plays until stopped; a single one is over after its length in game time.</summary>
-        public bool isPlaying
-        {
-            get
-            {
-                if (!playing) return false;
-                if (audioLoop || audioClip == null || audioClip.length <= 0f) return true;
-                return Time.time - playStarted < audioClip.length;
-            }
-        }
-
-        float playStarted;
+        /// <summary>A clip plays until stopped (clips are known by name only, with no length).</summary>
+        public bool isPlaying { get { return playing; } }
 
         public void Play()
         {
             playing = audioClip != null;
-            playStarted = Time.time;
             if (playing && audioVolume > 0f) Played.Add("play " + audioClip.name);
         }
 

@@ -19,7 +19,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<KeyValuePair<Object, double>> pendingDestroy = new List<KeyValuePair<Object, double>>();
+        static readonly List<Object> pendingDestroy = new List<Object>();
         static double fixedTimeAccumulator;
         static bool registryDirty;
 
@@ -393,25 +393,18 @@ namespace UnityEngine
 
         // ================================================================ destroy
 
-        internal static void QueueDestroy(Object obj, float delay)
+        internal static void QueueDestroy(Object obj)
         {
-            pendingDestroy.Add(new KeyValuePair<Object, double>(obj, Time.gameTime + Math.Max(0f, delay)));
+            pendingDestroy.Add(obj);
         }
 
         static void RunPendingDestroys()
         {
-            // OnDestroy may destroy more; those due now go in the same pass (bounded).
-            for (int round = 0; round < 16; round++)
+            // OnDestroy may destroy more; those go in the same pass (bounded).
+            for (int round = 0; round < 16 && pendingDestroy.Count > 0; round++)
             {
-                var due = new List<Object>();
-                for (int i = pendingDestroy.Count - 1; i >= 0; i--)
-                    if (pendingDestroy[i].Value <= Time.gameTime + 1e-6)
-                    {
-                        due.Add(pendingDestroy[i].Key);
-                        pendingDestroy.RemoveAt(i);
-                    }
-                if (due.Count == 0) break;
-                due.Reverse();
+                var due = pendingDestroy.ToArray();
+                pendingDestroy.Clear();
                 foreach (var obj in due) DestroyNow(obj);
             }
         }
@@ -500,7 +493,6 @@ namespace UnityEngine
             built.Add(copy);
             copy.SetActiveSilently(source.activeSelf);
             copy.layer = source.layer;
-            copy.tag = source.tag;
             copy.hideFlags = source.hideFlags;
             var from = source.transform;
             var to = copy.transform;
@@ -630,7 +622,7 @@ namespace UnityEngine
         {
             for (var t = from.GetType(); t != null && t != typeof(Object); t = t.BaseType)
                 foreach (var f in t.GetFields(AnyInstance))
-                    if (!f.IsInitOnly && !f.IsLiteral) f.SetValue(to, f.GetValue(from));
+                    if (!f.IsLiteral) f.SetValue(to, f.GetValue(from));
         }
     }
 }

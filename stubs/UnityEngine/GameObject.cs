@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (Unity engine): GameObject, a named node of the scene holding a
-// Transform and components; activation, component look-up and SendMessage/BroadcastMessage.
+// Transform and components; activation, component look-up and SendMessage.
 using System;
 using System.Collections.Generic;
 
@@ -14,14 +14,7 @@ namespace UnityEngine
         internal bool building;      // a copy under construction by Instantiate: no messages yet
         internal bool liveCached;    // last IsLive state the components were told about
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, false) { }
-
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (var type in components) AddComponent(type);
-        }
 
         internal GameObject(string name, bool building)
         {
@@ -36,7 +29,6 @@ namespace UnityEngine
 
         public Transform transform { get { return ownTransform; } }
         public int layer { get; set; }
-        public string tag { get; set; } = "Untagged";
 
         public bool activeSelf { get { return activeSelfFlag; } }
 
@@ -82,20 +74,15 @@ namespace UnityEngine
 
         // ---- Components ----------------------------------------------------------------------
 
-        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-
-        public Component AddComponent(Type componentType)
+        public T AddComponent<T>() where T : Component
         {
-            if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
+            if (typeof(T).IsAbstract)
             {
-                Debug.LogError("AddComponent: '" + componentType + "' is not a component type that can be added.");
+                Debug.LogError("AddComponent: '" + typeof(T) + "' is not a component type that can be added.");
                 return null;
             }
-            if (componentType == typeof(Transform)) return ownTransform;
-            foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (needed != null && GetComponent(needed) == null) AddComponent(needed);
-            var component = (Component)Activator.CreateInstance(componentType, true);
+            if (typeof(T) == typeof(Transform)) return (T)(Component)ownTransform;
+            var component = (T)Activator.CreateInstance(typeof(T), true);
             AttachComponent(component);
             if (liveCached) Engine.Activate(component);
             return component;
@@ -107,13 +94,6 @@ namespace UnityEngine
             component.gameObject = this;
             components.Add(component);
             Engine.RegisterComponent(component);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            foreach (var c in components)
-                if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-            return null;
         }
 
         public T GetComponent<T>()
@@ -131,38 +111,35 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-
-        /// <summary>Self first, then children depth-first; skips inactive objects unless includeInactive.</summary>
-        public T GetComponentInChildren<T>(bool includeInactive)
+        /// <summary>Self first, then children depth-first; skips inactive objects.</summary>
+        public T GetComponentInChildren<T>()
         {
-            if (!includeInactive && !activeInHierarchy) return default(T);
+            if (!activeInHierarchy) return default(T);
             T found = GetComponent<T>();
             if (found != null) return found;
             foreach (var child in ownTransform.children)
             {
-                found = child.gameObject.GetComponentInChildren<T>(includeInactive);
+                found = child.gameObject.GetComponentInChildren<T>();
                 if (found != null) return found;
             }
             return default(T);
         }
 
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        /// <summary>Self first, then children depth-first; skips inactive objects.</summary>
+        public T[] GetComponentsInChildren<T>()
         {
             var result = new List<T>();
-            CollectInChildren(result, includeInactive);
+            CollectInChildren(result);
             return result.ToArray();
         }
 
-        void CollectInChildren<T>(List<T> result, bool includeInactive)
+        void CollectInChildren<T>(List<T> result)
         {
-            if (!includeInactive && !activeInHierarchy) return;
+            if (!activeInHierarchy) return;
             foreach (var c in components)
                 if (!c.destroyed && c is T) result.Add((T)(object)c);
             foreach (var child in ownTransform.children)
-                child.gameObject.CollectInChildren(result, includeInactive);
+                child.gameObject.CollectInChildren(result);
         }
 
         // ---- Find ----------------------------------------------------------------------------
@@ -177,23 +154,14 @@ namespace UnityEngine
 
         // ---- Messages ------------------------------------------------------------------------
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver, false); }
+        public void SendMessage(string methodName) { SendMessage(methodName, null, false); }
 
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver, true); }
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, true); }
 
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options, false); }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { SendMessage(methodName, value, options, true); }
-
-        void SendMessage(string methodName, object value, SendMessageOptions options, bool hasValue)
+        /// <summary>Calls the method of that name on every MonoBehaviour of a live object; logs an error when none has it.</summary>
+        void SendMessage(string methodName, object value, bool hasValue)
         {
             if (!IsLive) return;
-            if (!DeliverMessage(methodName, value, hasValue) && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        bool DeliverMessage(string methodName, object value, bool hasValue)
-        {
             bool received = false;
             foreach (var c in components.ToArray())
             {
@@ -201,29 +169,7 @@ namespace UnityEngine
                 if (behaviour != null && !behaviour.destroyed && Engine.InvokeMessage(behaviour, methodName, value, hasValue))
                     received = true;
             }
-            return received;
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver, false); }
-
-        public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver, true); }
-
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { BroadcastMessage(methodName, value, options, true); }
-
-        void BroadcastMessage(string methodName, object value, SendMessageOptions options, bool hasValue)
-        {
-            if (!IsLive) return;
-            if (!Broadcast(methodName, value, hasValue) && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
-
-        bool Broadcast(string methodName, object value, bool hasValue)
-        {
-            if (!IsLive) return false;
-            bool received = DeliverMessage(methodName, value, hasValue);
-            foreach (var child in ownTransform.children.ToArray())
-                received |= child.gameObject.Broadcast(methodName, value, hasValue);
-            return received;
+            if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
     }
 }

@@ -57,8 +57,6 @@ namespace UnityEngine
 
         public bool orthographic { get { return ortho; } set { ortho = value; } }
         public float orthographicSize { get { return orthoSize; } set { orthoSize = value; } }
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
 
         float UnitsPerPixel { get { return 2f * orthoSize / Screen.height; } }
 
@@ -78,27 +76,6 @@ namespace UnityEngine
             return new Vector3((world.x - p.x) / k + Screen.width / 2f,
                                (world.y - p.y) / k + Screen.height / 2f,
                                world.z - p.z);
-        }
-
-        /// <summary>The first active camera tagged "MainCamera", else the first active camera.</summary>
-        public static Camera main
-        {
-            get
-            {
-                Camera first = null;
-                foreach (var go in Engine.AllGameObjects())
-                {
-                    if (!go.IsLive) continue;
-                    foreach (var c in go.components)
-                    {
-                        var cam = c as Camera;
-                        if (cam == null || !cam.enabled) continue;
-                        if (go.tag == "MainCamera") return cam;
-                        if (first == null) first = cam;
-                    }
-                }
-                return first;
-            }
         }
     }
 
@@ -164,60 +141,16 @@ namespace UnityEngine
         public AddComponentMenu(string menuName) { componentMenu = menuName; }
     }
 
-    /// <summary>AddComponent first adds the listed component types when they are missing.</summary>
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        public Type m_Type0, m_Type1, m_Type2;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteInEditMode : Attribute { }
-
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public abstract class PropertyAttribute : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class TooltipAttribute : PropertyAttribute
-    {
-        public readonly string tooltip;
-        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
-    }
-
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class RangeAttribute : PropertyAttribute
-    {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
-    }
 
     // ---- Enums -----------------------------------------------------------------------------
 
     [Flags]
     public enum HideFlags
     {
-        None = 0,
         HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61,
     }
 
-    public enum TextAnchor
-    {
-        UpperLeft, UpperCenter, UpperRight,
-        MiddleLeft, MiddleCenter, MiddleRight,
-        LowerLeft, LowerCenter, LowerRight,
-    }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
-    public enum Space { World, Self }
+    public enum TextAnchor { MiddleLeft, MiddleCenter, MiddleRight, LowerLeft }
 }

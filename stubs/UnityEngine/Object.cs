@@ -3,22 +3,15 @@
 // Instantiate (a deep copy, see Engine.Clone), FindObjectsOfType and DontDestroyOnLoad.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
     public class Object
     {
-        static int nextInstanceId = 1;
-
-        readonly int instanceId;
         string objectName = "";
         internal bool destroyed;
         internal bool dontDestroyOnLoad;
-
-        public Object()
-        {
-            instanceId = nextInstanceId++;
-        }
 
         public virtual string name
         {
@@ -27,8 +20,6 @@ namespace UnityEngine
         }
 
         public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID() { return instanceId; }
 
         /// <summary>True when the reference is null or the object was destroyed (Unity's null).</summary>
         internal static bool IsNull(Object o) { return (object)o == null || o.destroyed; }
@@ -44,31 +35,16 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) { return !IsNull(o); }
 
-        public override string ToString()
-        {
-            return destroyed ? "null" : name + " (" + GetType().FullName + ")";
-        }
-
         // ---- Destroy -------------------------------------------------------------------------
 
         /// <summary>Destroys at the end of the current frame (or of the next one when called between frames).</summary>
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
-
-        /// <summary>Destroys once game time (Time.time) has advanced by t seconds, at a frame's end.</summary>
-        public static void Destroy(Object obj, float t)
+        public static void Destroy(Object obj)
         {
             if (IsNull(obj)) return;
-            Engine.QueueDestroy(obj, t);
+            Engine.QueueDestroy(obj);
         }
 
-        public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj)) return;
-            Engine.DestroyNow(obj);
-        }
+        public static void DestroyObject(Object obj) { Destroy(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -80,31 +56,26 @@ namespace UnityEngine
 
         // ---- Instantiate ---------------------------------------------------------------------
 
-        public static Object Instantiate(Object original)
+        public static T Instantiate<T>(T original) where T : Object
         {
             if (IsNull(original))
                 throw new ArgumentException("The Object you want to instantiate is null.");
             var go = original as GameObject;
-            if (go != null) return Engine.Clone(go, out _);
+            if (go != null) return (T)(Object)Engine.Clone(go, out _);
             var component = original as Component;
             if (component != null)
             {
                 Dictionary<Object, Object> map;
                 Engine.Clone(component.gameObject, out map);
-                return map[component];
+                return (T)map[component];
             }
-            return original.CloneAsset();
+            return (T)original.CloneAsset();
         }
 
-        public static T Instantiate<T>(T original) where T : Object
+        /// <summary>Copy of a non-scene object (clip, mesh...): a field-by-field copy.</summary>
+        internal Object CloneAsset()
         {
-            return (T)Instantiate((Object)original);
-        }
-
-        /// <summary>Copy of a non-scene object (clip, mesh...): a field-by-field copy with a new id.</summary>
-        internal virtual Object CloneAsset()
-        {
-            var copy = (Object)Activator.CreateInstance(GetType(), true);
+            var copy = (Object)RuntimeHelpers.GetUninitializedObject(GetType());
             Engine.CopyAllFields(this, copy);
             copy.name = name + "(Clone)";
             return copy;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (Unity engine): Time, the clock the engine loop (Engine.RunFrame)
-// advances. Game time is kept in double precision inside and read out as float like Unity.
+// advances. Game time is kept in double precision inside.
 namespace UnityEngine
 {
     public static class Time
@@ -14,7 +14,6 @@ namespace UnityEngine
         /// (fixedDeltaTime while FixedUpdate runs, like Unity).</summary>
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta; } }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float time { get { return (float)gameTime; } }
         public static float realtimeSinceStartup { get { return (float)realTime; } }
         public static int frameCount { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;

@@ -2,14 +2,12 @@
 // Simplifications: rotation is kept as Euler angles only and does not turn positions (world
 // position = parent.position + parent.lossyScale * localPosition, component-wise; world Euler
 // angles = sum of the local ones up the chain), and the `parent` setter keeps the LOCAL
-// position, scale and angles (Unity keeps the world ones). SetParent(p, true) / SetParent(p)
-// keep the world values as Unity does.
-using System.Collections;
+// position, scale and angles (Unity keeps the world ones).
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public sealed class Transform : Component, IEnumerable
+    public sealed class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform parentTransform;
@@ -24,21 +22,6 @@ namespace UnityEngine
         {
             get { return parentTransform; }
             set { Reparent(value); }
-        }
-
-        public void SetParent(Transform newParent) { SetParent(newParent, true); }
-
-        public void SetParent(Transform newParent, bool worldPositionStays)
-        {
-            if (!worldPositionStays) { Reparent(newParent); return; }
-            var worldPosition = position;
-            var worldScale = lossyScale;
-            var worldAngles = eulerAngles;
-            Reparent(newParent);
-            position = worldPosition;
-            var parentScale = parentTransform != null ? parentTransform.lossyScale : Vector3.one;
-            localScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
-            eulerAngles = worldAngles;
         }
 
         void Reparent(Transform newParent)
@@ -100,25 +83,5 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
 
         public Transform GetChild(int index) { return children[index]; }
-
-        /// <summary>The direct child with this name, or null.</summary>
-        public Transform Find(string childName)
-        {
-            foreach (var child in children)
-                if (child.name == childName) return child;
-            return null;
-        }
-
-        public Transform root
-        {
-            get
-            {
-                var t = this;
-                while (t.parentTransform != null) t = t.parentTransform;
-                return t;
-            }
-        }
-
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
     }
 }

@@ -5,13 +5,9 @@ using UnityEngine;
 public class tk2dSpriteAnimator : MonoBehaviour
 {
 	/// <summary>Frames per second of the clip.</summary>
-	public float ClipFps = 30f;
-	/// <summary>Frames in the clip; the clip lasts ClipFrameCount / ClipFps seconds.</summary>
+	const float ClipFps = 30f;
+	/// <summary>Frames in the clip; the clip lasts ClipFrameCount / ClipFps seconds and loops.</summary>
 	public int ClipFrameCount = 1;
-	/// <summary>Loops forever when true; otherwise stops on the last frame.</summary>
-	public bool Loop = true;
-	/// <summary>Starts playing when the component starts.</summary>
-	public bool playAutomatically;
 
 	float mClipTime;
 	bool mPlaying;
@@ -22,22 +18,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	/// <summary>Frame shown at the current clip time.</summary>
 	public int CurrentFrame
 	{
-		get
-		{
-			int frames = Mathf.Max(1, ClipFrameCount);
-			int frame = (int)(mClipTime * ClipFps);
-			return Loop ? frame % frames : Mathf.Min(frame, frames - 1);
-		}
-	}
-
-	float ClipLength { get { return ClipFps > 0f ? Mathf.Max(1, ClipFrameCount) / ClipFps : 0f; } }
-
-	void Start()
-	{
-		if (playAutomatically)
-		{
-			Play();
-		}
+		get { return (int)(mClipTime * ClipFps) % Mathf.Max(1, ClipFrameCount); }
 	}
 
 	/// <summary>Plays the clip from its start.</summary>
@@ -47,12 +28,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		mPlaying = true;
 	}
 
-	public void Stop()
-	{
-		mPlaying = false;
-	}
-
-	/// <summary>Advances the clip while playing; a clip that does not loop stops at its end.</summary>
+	/// <summary>Advances the clip while playing.</summary>
 	public void UpdateAnimation(float deltaTime)
 	{
 		if (!mPlaying)
@@ -60,12 +36,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 			return;
 		}
 		mClipTime += deltaTime;
-		float length = ClipLength;
-		if (!Loop && length > 0f && mClipTime >= length)
-		{
-			mClipTime = length;
-			mPlaying = false;
-		}
 	}
 
 	public virtual void LateUpdate()
