@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 namespace Host
 {
@@ -18,6 +19,7 @@ namespace Host
                 var screen = session.Execute(line);
                 Console.Write(screen.EndsWith("\n") || screen.Length == 0 ? screen : screen + "\n");
             }
+            Console.WriteLine(Application.IsQuitRequested ? "the game has quit" : "host closed");
         }
     }
 }
