@@ -73,19 +73,19 @@ namespace Host
                     break;
                 case "wait":
                     float seconds;
-                    if (words.Length < 2 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0)
+                    if (!Float(words, 1, out seconds) || seconds < 0)
                         return "usage: wait SECONDS";
                     Run(seconds);
                     return Show();
                 case "pan":
                     float dx, dy;
-                    if (words.Length < 3 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dx) || !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+                    if (!Float(words, 1, out dx) || !Float(words, 2, out dy))
                         return "usage: pan DX DY (screen pixels)";
                     Touches.Pan(this, dx, dy);
                     break;
                 case "pinch":
                     float distance;
-                    if (words.Length < 2 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out distance))
+                    if (!Float(words, 1, out distance))
                         return "usage: pinch DISTANCE (screen pixels, negative closes)";
                     Touches.Pinch(this, distance);
                     break;
@@ -99,6 +99,12 @@ namespace Host
             }
             Run(SettleTime);
             return Show();
+        }
+
+        static bool Float(string[] words, int index, out float value)
+        {
+            value = 0;
+            return index < words.Length && float.TryParse(words[index], NumberStyles.Float, CultureInfo.InvariantCulture, out value);
         }
 
         static int Number(string word)

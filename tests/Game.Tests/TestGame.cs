@@ -227,10 +227,5 @@ namespace Game.Tests
             }
             return types[y, x] != CellType.None && (Run(1, 0) + Run(-1, 0) >= 2 || Run(0, 1) + Run(0, -1) >= 2);
         }
-
-        public static ItemController Gem(int x, int y)
-        {
-            return UnityEngine.Object.FindObjectsOfType<ItemController>().First(item => item.X == x && item.Y == y);
-        }
     }
 }

@@ -16,14 +16,13 @@ namespace Assets.Scripts.Helper
 
         ArrayStack<SpriteDescriptor> pool;
         SpriteDescriptor[] all;
-        Color[] originalColors;
+        Color originalColor = Color.white;
         bool initialized;
 
         public IEnumerator Initialize()
         {
             pool = new ArrayStack<SpriteDescriptor>(InstanceCount);
             all = new SpriteDescriptor[InstanceCount];
-            originalColors = new Color[InstanceCount];
 
             for (int i = 0; i < InstanceCount; ++i)
             {
@@ -32,7 +31,9 @@ namespace Assets.Scripts.Helper
                 obj.transform.parent = transform;
                 obj.SetActive(false);
                 pool.Push(all[i] = new SpriteDescriptor(obj));
-                originalColors[i] = all[i].Sprite ? all[i].Sprite.color : Color.white;
+                // Every instance is a copy of one prefab, so they share its tint.
+                if (all[i].Sprite)
+                    originalColor = all[i].Sprite.color;
 
                 if ((i + 1) % InstancesPerFrame == 0)
                     yield return null;
@@ -74,7 +75,7 @@ namespace Assets.Scripts.Helper
             descriptor.GameObject.transform.parent = parent.transform;
             descriptor.GameObject.transform.localPosition = localPosition;
             if (descriptor.Sprite)
-                descriptor.Sprite.color = color ?? originalColors[System.Array.IndexOf(all, descriptor)];
+                descriptor.Sprite.color = color ?? originalColor;
             descriptor.GameObject.SetActive(true);
 
             StartCoroutine(ReturnAfter(descriptor, Duration));
