@@ -347,7 +347,7 @@ namespace Host
             {
                 Tutorial(binding.PanelTutorial, 2, TutorialType.HorizontalLine, "A line gem is placed on your board at the start: match it to clear its row."),
                 Tutorial(binding.PanelTutorial, 3, TutorialType.TimeAmount, "This level has a time limit: reach the goal before the clock runs out."),
-                Tutorial(binding.PanelTutorial, -1, TutorialType.Special, "Four in a line make a line gem, five or an L or T shape make a bomb."),
+                Tutorial(binding.PanelTutorial, -1, TutorialType.Special, "Four in a line make a line gem, an L or T shape makes a bomb, five in a line make a hyper gem."),
                 Tutorial(binding.PanelTutorial, -1, TutorialType.Hyper, "Swap the hyper gem with a gem to clear every gem of that colour.")
             };
 

@@ -106,11 +106,14 @@ namespace Game.Tests
         public void LinesOfFourAndFiveAndLOrTShapesMakeSpecials()
         {
             var game = StartPlayer();
-            game.OpenLevel(1);
+            // Red lines do not count towards this level's goals, so it is not won midway.
+            game.OpenLevel(2);
+            game.Do("click Button Tutorial Ok");
             var cases = new[]
             {
                 (Filler((0, 3, 'R'), (1, 3, 'R'), (3, 3, 'R'), (2, 2, 'R')), "drag 2 2 down", 2, 3, new[] { EffectType.Horizontal, EffectType.Crosshair }),
-                (Filler((0, 3, 'R'), (1, 3, 'R'), (3, 3, 'R'), (4, 3, 'R'), (2, 2, 'R')), "drag 2 2 down", 2, 3, new[] { EffectType.Grouping }),
+                (Filler((0, 3, 'R'), (1, 3, 'R'), (3, 3, 'R'), (4, 3, 'R'), (2, 2, 'R')), "drag 2 2 down", 2, 3, new[] { EffectType.Hyper }),
+                (Filler((3, 1, 'R'), (3, 2, 'R'), (3, 4, 'R'), (3, 5, 'R'), (2, 3, 'R')), "drag 2 3 right", 3, 3, new[] { EffectType.Hyper }),
                 (Filler((1, 3, 'R'), (2, 3, 'R'), (0, 4, 'R'), (0, 5, 'R'), (0, 2, 'R')), "drag 0 2 down", 0, 3, new[] { EffectType.Grouping }),
                 (Filler((1, 3, 'R'), (3, 3, 'R'), (2, 4, 'R'), (2, 5, 'R'), (2, 2, 'R')), "drag 2 2 down", 2, 3, new[] { EffectType.Grouping })
             };
@@ -288,7 +291,10 @@ namespace Game.Tests
             game.Player.CurrentGame.SwapLimit = movesLeft;
             game.Player.CurrentGame.CollectedItems[CellType.Red] = 15;
             Assert.Contains("message: Level complete!", game.Do("wait 0.5"));
-            return game.Do("wait 6");
+            // Specials left on the board go off first, which takes as long as their chains do.
+            for (int i = 0; i < 30 && !game.Screen.Contains("panels: Panel Win"); i++)
+                game.Do("wait 1");
+            return game.Do("wait 3");
         }
 
         [Fact]
@@ -354,6 +360,19 @@ namespace Game.Tests
             game.Do("click Button Pause");
             Assert.Contains("panels: Panel Main Menu", game.Do("click Button Quit"));
             Assert.Contains("Panel Restore Game", game.OpenLevel(3));
+        }
+
+        [Fact]
+        public void PauseOffersAPulsingRateButtonUntilThePlayerRates()
+        {
+            var game = StartPlayer(player => player.PlayTimeSeconds = 4000);
+            game.OpenLevel(1);
+            Assert.Contains("Button Rate Game (pulsing)", game.Do("click Button Pause"));
+            Assert.Contains("log: Application.OpenURL: market://", game.Do("click Button Rate Game"));
+            Assert.True(game.SavedPlayer().DisabledVote);
+
+            game.Do("click Button Resume");
+            Assert.DoesNotContain("Button Rate Game", game.Do("click Button Pause"));
         }
 
         [Fact]

@@ -918,9 +918,9 @@ namespace Assets.Scripts.Model
         public Vector3 GenerateSpecialHorizontal(int y, CountItemsResult result)
         {
             var swapIndex = result.GenerateSwapIndex();
-            // A run of five or more makes a square bomb. Shorter runs choose between a line clear
+            // A run of five or more makes a hyper gem. Shorter runs choose between a line clear
             // and a row bomb with even odds.
-            var effect = result.Count >= 5 ? EffectType.BombsSquare :
+            var effect = result.Count >= 5 ? EffectType.HyberColorBlock :
                 Rnd.Value() >= 0.5f ? EffectType.Rows : EffectType.BombsRow;
             GenerateSpecial(swapIndex, y, effect, true);
             var targetPosition = GetPosition(swapIndex, y);
@@ -939,7 +939,7 @@ namespace Assets.Scripts.Model
         public Vector3 GenerateSpecialVertical(int x, CountItemsResult result)
         {
             var swapIndex = result.GenerateSwapIndex();
-            var effect = result.Count >= 5 ? EffectType.BombsSquare :
+            var effect = result.Count >= 5 ? EffectType.HyberColorBlock :
                 Rnd.Value() >= 0.5f ? EffectType.Columns : EffectType.BombsRow;
             GenerateSpecial(x, swapIndex, effect, true);
             var targetPosition = GetPosition(x, swapIndex);

@@ -32,8 +32,6 @@ namespace Assets.Scripts.Runtime
             }
 
             menuBinding.ButtonRate.SetActive(!player.DisabledVote);
-            // This overrides the line above, so the rate button is always hidden.
-            menuBinding.ButtonRate.SetActive(false);
 
             context.MenuBinding.PlayFieldRoot.SetActive(false);
             menuBinding.PanelGame.SetActive(false);
