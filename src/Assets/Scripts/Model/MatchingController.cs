@@ -457,8 +457,8 @@ namespace Assets.Scripts.Model
 
 		/// <summary>
 		/// Flood fill over same-type Destroy cells in four directions. DestroyItem deactivates each
-		/// cell and clears its item, so no cell is visited twice. Recursion depth can reach the
-		/// group size.
+		/// cell and clears its item, so no cell is visited twice; the fill stops at a busy or
+		/// blocked cell that DestroyItem leaves. Recursion depth can reach the group size.
 		/// </summary>
 		private void DestroyItems(CellType cellType, int x, int y, ref Vector3 sumPositions, ref int count)
 		{
@@ -468,7 +468,10 @@ namespace Assets.Scripts.Model
 				return;
 			}
 
+			var destroyed = count;
 			DestroyItem(x, y, ref sumPositions, ref count);
+			if (count == destroyed)
+				return;
 
 			if (x > 0)
 				DestroyItems(cellType, x - 1, y, ref sumPositions, ref count);

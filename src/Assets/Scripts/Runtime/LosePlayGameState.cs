@@ -59,7 +59,7 @@ namespace Assets.Scripts.Runtime
 
 		public override void Destroy() 
 		{
-            // Only the back handler is cleared here; the retry handler keeps its assignment.
+            UIEventListener.Get(menuBinding.ButtonLoseRetry).onClick = null;
             UIEventListener.Get(menuBinding.ButtonLoseBack).onClick = null;
         }
 
