@@ -332,7 +332,7 @@ namespace Assets.Scripts.Model
             this.cachedTransform.position = this.pressedGlobalPosition + delta;
 
             // Limit gem move inside 1 cell in both directions
-            var localPosition = (Vector3)this.cachedTransform.localPosition;
+            var localPosition = this.cachedTransform.localPosition;
             // Limits the drag to 3 units from the start and to ±10.5 on the board. With a start x
             // of 9, the range is 6 to 10.5.
             localPosition.x = Mathf.Clamp(localPosition.x, Mathf.Max(this.moveFromPosition.x - 3, -10.5f), Mathf.Min(this.moveFromPosition.x + 3, 10.5f));
@@ -606,12 +606,11 @@ namespace Assets.Scripts.Model
             if (!item.MovementUpdate(time, this.moveToLocation, this.moveToDirection, this.velocity))
             {
                 var distance = Vector2.Distance(this.cachedTransform.localPosition, this.moveToLocation);
-                var dp = this.moveFromPosition;
 
                 // Alpha follows the share of the distance covered. Halfway along, the piece is at
                 // half opacity.
                 item.Sprite.color = Color.Lerp(Color.white,
-                    new Color(1f, 1f, 1f, 0f), 1f - distance / Vector2.Distance(dp, this.moveToLocation));
+                    new Color(1f, 1f, 1f, 0f), 1f - distance / Vector2.Distance(this.moveFromPosition, this.moveToLocation));
                 
                 return;
             }

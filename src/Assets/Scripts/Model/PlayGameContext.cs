@@ -222,7 +222,7 @@ namespace Assets.Scripts.Model
 
             // Shows three marks at 30% or more of the limit left, two at 15% or more, otherwise
             // one. With a limit of 20: 6 left gives three, 3 gives two, 2 gives one.
-            float amountPercent = (float) Player.CurrentGame.SwapLimit / (float) LevelSwapLimit;
+            float amountPercent = (float) Player.CurrentGame.SwapLimit / LevelSwapLimit;
 			MenuBinding.LabelSwapLimit.text = String.Format(movesFormat, 
 				displayedSwapLimit,
 				amountPercent >= 0.3f ? "~~~" : (amountPercent >= 0.15f ? "~~" : "~"));

@@ -30,7 +30,7 @@ namespace Assets.Scripts.Runtime
 			menuBinding.SpriteCheckHints.gameObject.SetActive(callback.Player.HintsOn);
 			
 			if (callback.Player.PlayTimeSeconds > 3600 && !callback.Player.DisabledVote) {
-				(TweenScale.Begin(menuBinding.ButtonRate, 1.0F, new Vector3(1.15F, 1.15F, 1.0F)) as TweenScale).style = UITweener.Style.PingPong;
+				TweenScale.Begin(menuBinding.ButtonRate, 1.0F, new Vector3(1.15F, 1.15F, 1.0F)).style = UITweener.Style.PingPong;
 			}
 			
 			UIEventListener.Get(menuBinding.ButtonPlay).onClick = OnPlayClick;

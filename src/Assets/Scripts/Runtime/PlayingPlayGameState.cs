@@ -34,7 +34,7 @@ namespace Assets.Scripts.Runtime
         protected override void DoInitialize()
         {
             // Keeps the screen awake during play; the pause screen restores the system setting.
-            Screen.sleepTimeout = (int) SleepTimeout.NeverSleep;
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
             // Autosave and score report both run every 15 seconds of play.
             scoresReportTime = 15f;

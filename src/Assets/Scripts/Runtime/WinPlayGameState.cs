@@ -48,7 +48,7 @@ namespace Assets.Scripts.Runtime {
       // Remaining swaps as a share of the limit, e.g. 6 of 20 gives 0.3 and three stars; without a
       // swap limit this is 0, so one star.
       var perc = context.LevelSwapLimit > 0 ?
-        (float)context.Player.CurrentGame.SwapLimit / (float)context.LevelSwapLimit : 0f;
+        (float)context.Player.CurrentGame.SwapLimit / context.LevelSwapLimit : 0f;
 
       // At least 0.3 gives 3 stars, at least 0.15 gives 2, otherwise 1.
       var num = perc >= 0.3f ? 3 : (perc >= 0.15f ? 2 : 1);
