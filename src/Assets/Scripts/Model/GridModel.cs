@@ -166,9 +166,9 @@ namespace Assets.Scripts.Model
             var blockModel = context.LevelDescriptor.BlockModel ?? new BlockModel();
             // A missing mask array becomes eight zero bytes, one per row, so no cell of that kind
             // is placed. Arrays shorter than Rows would throw in the loop below.
-            var blockedCells = blockModel.BlockedCells ?? new byte[8];
-            var lockCells = blockModel.LockCells ?? new byte[8];
-            var skullCells = blockModel.SkullCells ?? new byte[8];
+            var blockedCells = blockModel.BlockedCells ?? new byte[Rows];
+            var lockCells = blockModel.LockCells ?? new byte[Rows];
+            var skullCells = blockModel.SkullCells ?? new byte[Rows];
 
             for (var y = 0; y < Rows; y++)
             {
@@ -804,7 +804,7 @@ namespace Assets.Scripts.Model
                     var item = cells[y][x].ItemController;
                     if (item)
                     {
-                        item.MoveAndDestroy(GetPosition(x, Rows), 50);
+                        item.MoveAndDestroy(GetPosition(x, Rows), ItemController.FallVelocity);
                     }
                     else
                     {
@@ -909,7 +909,7 @@ namespace Assets.Scripts.Model
                 {
                     continue;
                 }
-                cells[testY][testX].ItemController.MoveAndDestroy(targetPosition, 20.0f);
+                cells[testY][testX].ItemController.MoveAndDestroy(targetPosition, ItemController.MergeVelocity);
                 ConsumeAndDestroyItem(testX, testY, false);
             }
             return targetPosition;
@@ -930,7 +930,7 @@ namespace Assets.Scripts.Model
                 {
                     continue;
                 }
-                cells[y][x].ItemController.MoveAndDestroy(targetPosition, 20.0f);
+                cells[y][x].ItemController.MoveAndDestroy(targetPosition, ItemController.MergeVelocity);
                 ConsumeAndDestroyItem(x, y, false);
             }
             return targetPosition;
@@ -949,7 +949,7 @@ namespace Assets.Scripts.Model
                 {
                     continue;
                 }
-                cells[y][x].ItemController.MoveAndDestroy(targetPosition, 20.0f);
+                cells[y][x].ItemController.MoveAndDestroy(targetPosition, ItemController.MergeVelocity);
                 ConsumeAndDestroyItem(x, y, false);
             }
             return targetPosition;

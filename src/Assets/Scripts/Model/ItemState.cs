@@ -33,7 +33,7 @@ namespace Assets.Scripts.Model
             this.firstTime = firstTime;
             this.cachedTransform = item.transform;
             // Lower rows wait less, so the bottom of the board fills first.
-            this.respawnDelayTime = item.RespawnGlobalDelay + (8 - item.Y) * ItemController.RespawnRowDelay;
+            this.respawnDelayTime = item.RespawnGlobalDelay + (GridModel.Rows - item.Y) * ItemController.RespawnRowDelay;
             this.moveToLocation = GridModel.GetPosition(item.X, item.Y);
             // The direction is fixed when the state is created, so the start position must be set
             // before Activate.
@@ -335,8 +335,8 @@ namespace Assets.Scripts.Model
             var localPosition = this.cachedTransform.localPosition;
             // Limits the drag to 3 units from the start and to ±10.5 on the board. With a start x
             // of 9, the range is 6 to 10.5.
-            localPosition.x = Mathf.Clamp(localPosition.x, Mathf.Max(this.moveFromPosition.x - 3, -10.5f), Mathf.Min(this.moveFromPosition.x + 3, 10.5f));
-            localPosition.y = Mathf.Clamp(localPosition.y, Mathf.Max(this.moveFromPosition.y - 3, -10.5f), Mathf.Min(this.moveFromPosition.y + 3, 10.5f));
+            localPosition.x = Mathf.Clamp(localPosition.x, Mathf.Max(this.moveFromPosition.x - 3, GridModel.MinX), Mathf.Min(this.moveFromPosition.x + 3, GridModel.MaxX));
+            localPosition.y = Mathf.Clamp(localPosition.y, Mathf.Max(this.moveFromPosition.y - 3, GridModel.MinY), Mathf.Min(this.moveFromPosition.y + 3, GridModel.MaxY));
             this.cachedTransform.localPosition = localPosition;
         }
 

@@ -62,7 +62,7 @@ namespace Assets.Scripts.Model
             for (int index = 0; index < length; index++) 
             {
                 ItemController item = buffer[index].ItemController;
-                item.RestorePosition(GridModel.GetPosition(item.X, item.Y), 20f);
+                item.RestorePosition(GridModel.GetPosition(item.X, item.Y), ItemController.MoveVelocity);
             }
         }
     }

@@ -145,7 +145,7 @@ namespace Assets.Scripts.Runtime
 							continue;
 			 			}
 						
-						CreateRoad(chapterPanel, new UnityEngine.Vector3(localPosition.x + 45 * (j - 1), localPosition.y), rowSize);
+						CreateRoad(chapterPanel, new UnityEngine.Vector3(localPosition.x + 45 * (j - 1), localPosition.y), 90.0F);
 					}
 					
 					// Last col to next row
@@ -187,7 +187,7 @@ namespace Assets.Scripts.Runtime
 			var row = (i % 25) / 3;
 			var isEvenRow = row % 2 == 0;
 			
-			return GetChapterPosition(i / 25) + new UnityEngine.Vector3(startX + 135 * (isEvenRow ? (i % 25) % 3 : 2 - (i % 25) % 3), -90.0F * row - chapterHeadSize);
+			return GetChapterPosition(i / 25) + new UnityEngine.Vector3(startX + 135 * (isEvenRow ? (i % 25) % 3 : 2 - (i % 25) % 3), -rowSize * row - chapterHeadSize);
 		}
 		
 		void BindEvent(int level, GameObject go)
