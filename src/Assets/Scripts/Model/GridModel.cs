@@ -231,14 +231,14 @@ namespace Assets.Scripts.Model
         public void GenerateBoosters()
         {
             var boosters = context.Player.Boosters;
-            var totalBoosters = context.Player.ActivatedBoosters;
+            var activatedBoosters = context.Player.ActivatedBoosters;
 
             foreach (var boosterType in BoosterTools.All)
             {
                 var effect = BoosterTools.GetEffect(boosterType);
                 // A booster is placed only when it maps to an effect, is switched on for this game
                 // and the player still has at least one left.
-                if (effect == EffectType.None || !totalBoosters[boosterType] || boosters[boosterType] <= 0)
+                if (effect == EffectType.None || !activatedBoosters[boosterType] || boosters[boosterType] <= 0)
                 {
                     continue;
                 }
@@ -362,23 +362,23 @@ namespace Assets.Scripts.Model
                 blocks[y][x] = null;
             }
 
-            var ltm = locks[y][x];
-            if (ltm)
+            var lockItem = locks[y][x];
+            if (lockItem)
             {
                 // A skull (Magicable) lock opens only on a magic removal, and a Lockable lock only
                 // on a normal one. Any other pairing leaves the lock in place.
-                if ((ltm.BlockType == BlockType.Magicable && magic) || (ltm.BlockType == BlockType.Lockable && !magic))
+                if ((lockItem.BlockType == BlockType.Magicable && magic) || (lockItem.BlockType == BlockType.Lockable && !magic))
                 {
-                    if (ltm.BlockType == BlockType.Magicable)
+                    if (lockItem.BlockType == BlockType.Magicable)
                     {
                         context.SkullEffectPool.SafeActivate(context.MenuBinding.PlayFieldRoot, GetPosition(x, y));
                     }
-                    else if (ltm.BlockType == BlockType.Lockable)
+                    else if (lockItem.BlockType == BlockType.Lockable)
                     {
                         context.LockEffectPool.SafeActivate(context.MenuBinding.PlayFieldRoot, GetPosition(x, y));
                     }
 
-                    UnityEngine.Object.Destroy(ltm.gameObject);
+                    UnityEngine.Object.Destroy(lockItem.gameObject);
                     locks[y][x] = null;
                 }
             }

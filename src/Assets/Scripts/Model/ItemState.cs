@@ -436,12 +436,12 @@ namespace Assets.Scripts.Model
                     // if neither piece matches.
                     gridModel.SwapItems(originalItem, pairItem, true); // Temporary swap items
 
-                    var noCheckOriginal = gridModel.CheckNeighbors(originalItem.X, originalItem.Y, originalItem.CellType, true, false);
-                    var noCheckTarget   = gridModel.CheckNeighbors(pairItem.X, pairItem.Y, pairItem.CellType, true, false);
+                    var originalMatches = gridModel.CheckNeighbors(originalItem.X, originalItem.Y, originalItem.CellType, true, false);
+                    var targetMatches   = gridModel.CheckNeighbors(pairItem.X, pairItem.Y, pairItem.CellType, true, false);
 
                     // Only the original piece's return plays the move-back sound, so the sound
                     // plays once per swap.
-                    if (!noCheckOriginal && !noCheckTarget)
+                    if (!originalMatches && !targetMatches)
                     {
                         gridModel.SwapItems(originalItem, pairItem, false);
                         originalItem.SetState(new ItemSwapReturnState(originalItem, true));

@@ -120,11 +120,11 @@ namespace Assets.Scripts.Model
             MapExtraItems = new Dictionary<BlockType, GameStyleItem>();
             // Add throws on a duplicate BlockType within one game style, so the setup data must
             // list each block once per style.
-            foreach (GameStyleItem exTraItem in itemSetup.Blocks) 
+            foreach (GameStyleItem extraItem in itemSetup.Blocks) 
             {
-                if (exTraItem.GameStyle == gameStyle)
+                if (extraItem.GameStyle == gameStyle)
                 {
-                    MapExtraItems.Add(exTraItem.BlockType, exTraItem);
+                    MapExtraItems.Add(extraItem.BlockType, extraItem);
                 }
             }
             // If several entries match, the last one wins; if none match, GameStyleSpecific stays

@@ -51,16 +51,16 @@ namespace Assets.Scripts.Runtime {
         (float)context.Player.CurrentGame.SwapLimit / context.LevelSwapLimit : 0f;
 
       // At least 0.3 gives 3 stars, at least 0.15 gives 2, otherwise 1.
-      var num = perc >= 0.3f ? 3 : (perc >= 0.15f ? 2 : 1);
+      var stars = perc >= 0.3f ? 3 : (perc >= 0.15f ? 2 : 1);
 
-      int prevNum;
+      int prevStars;
       // The best star count is kept; a worse replay does not lower it.
-      if (!context.Player.LevelStars.TryGetValue(context.LevelDescriptor.Id, out prevNum) || num > prevNum) {
-        context.Player.LevelStars[context.LevelDescriptor.Id] = num;
+      if (!context.Player.LevelStars.TryGetValue(context.LevelDescriptor.Id, out prevStars) || stars > prevStars) {
+        context.Player.LevelStars[context.LevelDescriptor.Id] = stars;
       }
 
       for (int i = 0; i < 3; ++i) {
-        if (i < num) {
+        if (i < stars) {
           // Stars appear one by one, half a second apart after the panel tween, shrinking from
           // four times size to normal in one second.
           callback.RunLocalCoroutine(this.ShowStar(i, PanelTweenDelay + 0.5f * i, 4f, 1f, 1f));
@@ -73,7 +73,7 @@ namespace Assets.Scripts.Runtime {
         true,
         context.Player.CurrentGame.Coins,
         context.Player.CurrentGame.TimeLimit,
-        num,
+        stars,
         false,
         0
       );
